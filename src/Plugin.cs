@@ -97,8 +97,8 @@ public class Plugin : BaseUnityPlugin
         foreach (Skills.SkillType skill in
                  Enum.GetValues(typeof(Skills.SkillType)))
         {
-            // Value 0 and All are not trainable skills, so they get no rate entry.
-            if (skill == 0 || skill == Skills.SkillType.All) continue;
+            // None and All are not trainable skills, so they get no rate entry.
+            if (skill == Skills.SkillType.None || skill == Skills.SkillType.All) continue;
             rateEntries[skill] = Config.Bind("BaseRates", skill.ToString(),
                 1f,
                 "Base skill points per second for emotes, matching the " +
@@ -158,8 +158,8 @@ public class Plugin : BaseUnityPlugin
         {
             skill = (Skills.SkillType)Enum.Parse(
                 typeof(Skills.SkillType), name.Replace(" ", ""), true);
-            // Parsed 0 or All is refused, matching the skills that got no rate entry.
-            return skill != 0 && skill != Skills.SkillType.All;
+            // Parsed None or All is refused, matching the skills that got no rate entry.
+            return skill != Skills.SkillType.None && skill != Skills.SkillType.All;
         }
         catch (ArgumentException)
         {
